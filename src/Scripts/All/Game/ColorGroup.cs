@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace DALVILIO {
+    [Serializable]
+    public class ColorGroup {
+        public Color[] colors;
+    }
+}

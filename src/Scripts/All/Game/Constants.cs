@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+using Utilities.Pattern;
+using Utilities.Common;
+
+namespace DALVILIO {
+    public class Constants {
+
+        #region Const
+        public const string IAP_NOADS = "com.minerix.game.dodgethelazers.noads";
+        #endregion
+    }
+}

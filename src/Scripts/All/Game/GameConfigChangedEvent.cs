@@ -1,0 +1,8 @@
+using UnityEngine;
+using Utilities.Common;
+
+namespace DALVILIO {
+    public class GameConfigChangedEvent : BaseEvent {
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace DALVILIO
+{
+    public class LevelState
+    {
+        public const int READY = 0;
+        public const int RUN = 1;
+    }
+}

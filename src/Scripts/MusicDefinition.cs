@@ -1,0 +1,12 @@
+namespace DALVILIO
+{
+    [System.Serializable]
+    public class MusicDefinition
+    {
+        public int id;
+        public string name;
+        public string artist;
+
+        public string koreo;
+    }
+}

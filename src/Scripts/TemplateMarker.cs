@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace CustomInspectorGeneration
+{
+    public class TemplateMarker : ScriptableObject
+    {
+    }
+}
