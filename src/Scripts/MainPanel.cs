@@ -57,11 +57,16 @@ namespace DALVILIO
 
         void Update()
         {
+            if (Input.GetKeyDown(KeyCode.Escape) && topPanel == homePanel)
+            {
+                ShowQuitPopup();
+            }
         }
 
         internal override void Init()
         {
             InitPanel(homePanel);
+            CreatePanel(ref mSystemPopup);
             EventDispatcher.JustAdd<GameStateChangedEvent>(OnGameStateChanged);
         }
         public void ShowSettingPanel()
@@ -139,7 +144,7 @@ namespace DALVILIO
                 case GameState.HOME:
                     ShowHomePanel();
                     break;
-                case GameState.RUNNING:
+                case GameState.PLAY:
                     ShowGamePlayPanel();
                     break;
                 case GameState.PAUSE:
@@ -148,10 +153,10 @@ namespace DALVILIO
                 case GameState.GAMEOVER:
                     ShowGameOverPanel();
                     break;
-                case GameState.NEXT_LEVEL:
+                case GameState.COMPLETE:
                     ShowNextLevelPanel();
                     break;
-                case GameState.INTRO:
+                case GameState.LOADING:
                     PopAllPanel();
                     break;
             }

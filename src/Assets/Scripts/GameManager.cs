@@ -2,6 +2,7 @@ using DALVILIO;
 using Utilities.Common;
 using Utilities.Pattern;
 using UnityEngine;
+using EasyMobile;
 
 namespace DALVILIO
 {
@@ -59,10 +60,12 @@ namespace DALVILIO
 
         internal void ShowLeaderboard()
         {
+            GameServices.ShowLeaderboardUI();
         }
 
         internal void ReportScore(int pScore)
         {
+            GameServices.ReportScore(pScore, Constants.LEADERBOARD_LEVELS);
         }
     }
 }

@@ -76,6 +76,8 @@ namespace DALVILIO
             mBtnAllLevels.onClick.AddListener(this.OnBtnSkinPanel_Pressed);
             mBtnPlay.onClick.AddListener(this.OnBtnPlay_Pressed);
             mBtnRateUs.onClick.AddListener(this.OnBtnRate_Pressed);
+            IAPManager.Instance.onPurchaseSuccess += OnIAPPurchaseSuccess;
+            IAPManager.Instance.onRestoreSuccess += OnRestoreSuccess;
 
             EventDispatcher.JustAdd<GameStateChangedEvent>(this.OnGameStateChanged);
         }
@@ -83,6 +85,8 @@ namespace DALVILIO
         private void OnDestroy()
         {
             EventDispatcher.JustRemove<GameStateChangedEvent>(this.OnGameStateChanged);
+            IAPManager.Instance.onPurchaseSuccess -= OnIAPPurchaseSuccess;
+            IAPManager.Instance.onRestoreSuccess -= OnRestoreSuccess;
         }
 
         void OnEnable()
@@ -301,7 +305,7 @@ namespace DALVILIO
 
         private void OnBtnRate_Pressed()
         {
-
+            StoreReview.RequestRating();
         }
     }
 }

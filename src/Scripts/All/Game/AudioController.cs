@@ -77,7 +77,7 @@ namespace DALVILIO {
                 return;
 
             float frequency = (float) mKoreo.GetLatestSampleTimeDelta () / mKoreo.SourceClip.frequency;
-            if (mGameManager.state == GameStates.INGAME && mAudioEventIndex < mCurveTracker.eventsTime.Count && mAudioSource.time > mCurveTracker.eventsTime[mAudioEventIndex]) {
+            if (mGameManager.state == GameState.PLAY && mAudioEventIndex < mCurveTracker.eventsTime.Count && mAudioSource.time > mCurveTracker.eventsTime[mAudioEventIndex]) {
                 mAudioEventIndex++;
                 if (Time.time - mLastimeFX > .2f) {
                     BackgroundController.Instance.PlayBumpFX ();
@@ -138,14 +138,14 @@ namespace DALVILIO {
         #region Koreo Events 
 
         private void OnBumpResponsed (KoreographyEvent koreoEvent) {
-            if (mGameManager.state == GameStates.INGAME)
+            if (mGameManager.state == GameState.PLAY)
                 BackgroundController.Instance.PlayBumpFX ();
         }
         #endregion
 
         #region SFX Function
 
-        public void StopTracker (float pFadeTime) {
+        public void StopTracker (float pFadeTime = 2) {
             FadeSound (mAudioSource, 0, () => {
                 ready = false;
                 Pause ();
@@ -239,16 +239,16 @@ namespace DALVILIO {
         #region Events
         private void OnGameStateChanged (GameStateChangedEvent e) {
 
-            if (e.curState == GameStates.HOME) {
+            if (e.curState == GameState.HOME) {
                 LoadHomeTracker ();
                 ready = false;
-            } else if (e.curState == GameStates.INGAME) {
-                if (e.preState != GameStates.PAUSE)
+            } else if (e.curState == GameState.PLAY) {
+                if (e.preState != GameState.PAUSE)
                     LoadPlayTracker (mLevelController.levelDefinition);
                 else
                     Play ();
                 ready = true;
-            } else if (e.curState == GameStates.PAUSE) {
+            } else if (e.curState == GameState.PAUSE) {
                 Pause ();
                 ready = false;
             } else {

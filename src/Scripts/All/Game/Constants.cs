@@ -9,6 +9,7 @@ namespace DALVILIO {
 
         #region Const
         public const string IAP_NOADS = "com.minerix.game.dodgethelazers.noads";
+        public const string LEADERBOARD_LEVELS = "com.minerix.game.dodgethelazers.levels";
         #endregion
     }
 }

@@ -99,7 +99,7 @@ namespace DALVILIO
 
         void Update()
         {
-            if (NB_Singleton<GameManager>.Instance.state != GameManager.GameState.PAUSED && mRun)
+            if (NB_Singleton<GameManager>.Instance.state != GameState.PAUSE && mRun)
             {
                 mElapsedTime += Time.deltaTime + 0.007f;
 
@@ -134,7 +134,7 @@ namespace DALVILIO
                     {
                         NB_Singleton<GameManager>.Instance.ReportScore(mLevel.id + 1);
                         mBackgroundController.PlayIlluminateFX();
-                        GameManager.SetState(GameManager.GameState.LOAD_LEVEL);
+                        GameManager.SetState(GameState.LOADING);
 
                         bool isHighestLevel = mLevel.IsHighestLevel();
 
@@ -156,7 +156,7 @@ namespace DALVILIO
                         }
                         else
                         {
-                            GameManager.SetState(GameManager.GameState.SELECT_LEVEL);
+                            GameManager.SetState(GameState.COMPLETE);
                         }
 
                         AudioController.instance.PlayCompleteSFX_Phase2();
@@ -178,6 +178,7 @@ namespace DALVILIO
 
             if (!playerGroup.removedAds && playerGroup.playCounter % 3 == 0)
             {
+                AdManager.Instance.ShowInter();
             }
         }
 
@@ -214,7 +215,7 @@ namespace DALVILIO
         public void Run(bool pRevived = false)
         {
             mRevived = pRevived;
-            GameManager.SetState(GameManager.GameState.RUN);
+            GameManager.SetState(GameState.PLAY);
 
             if (!pRevived)
             {
@@ -278,12 +279,12 @@ namespace DALVILIO
             else
             {
                 InitLevel(mLevel);
-                GameManager.SetState(GameManager.GameState.LOAD_LEVEL);
+                GameManager.SetState(GameState.LOADING);
 
                 mPlayerController.Respawn(delegate
                 {
                     mPlayerController.Ready();
-                    GameManager.SetState(GameManager.GameState.READY);
+                    GameManager.SetState(GameState.HOME);
                 });
             }
         }
@@ -291,7 +292,7 @@ namespace DALVILIO
         public void StartAtLevel(LevelData pLevel)
         {
             InitLevel(pLevel);
-            GameManager.SetState(GameManager.GameState.LOAD_LEVEL);
+            GameManager.SetState(GameState.LOADING);
 
             mPlayerController.Respawn(delegate
             {
@@ -300,16 +301,16 @@ namespace DALVILIO
             });
         }
 
-        public void BackHome(bool pCompletedLevel)
+        public void BackHome(bool pCompletedLevel = false)
         {
             ReleaseLasers();
             InitHighestLevel();
 
-            GameManager.SetState(GameManager.GameState.LOAD_LEVEL);
+            GameManager.SetState(GameState.LOADING);
             mPlayerController.Respawn(delegate
             {
                 mPlayerController.Ready();
-                GameManager.SetState(GameManager.GameState.READY);
+                GameManager.SetState(GameState.HOME);
             });
         }
 
@@ -324,7 +325,7 @@ namespace DALVILIO
                 return;
 
             mPlayerController.Init(this.mColorBall1, this.mColorBall2);
-            GameManager.SetState(GameManager.GameState.LOAD_LEVEL);
+            GameManager.SetState(GameState.LOADING);
             mPlayerController.Respawn(delegate
             {
                 mPlayerController.Ready();
@@ -520,7 +521,7 @@ namespace DALVILIO
         {
             if (!mRun) return;
 
-            if (e.curState == GameManager.GameState.PAUSED)
+            if (e.curState == GameState.PAUSE)
             {
                 mPlayerController.Active(false);
             }
@@ -548,7 +549,7 @@ namespace DALVILIO
                         ReleaseLasers();
                         mBackgroundController.StopBgFX();
 
-                        GameManager.SetState(GameManager.GameState.DIED);
+                        GameManager.SetState(GameState.GAMEOVER);
                     });
 
             MainCamera.Instance.Shake();

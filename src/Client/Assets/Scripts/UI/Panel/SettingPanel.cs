@@ -124,7 +124,7 @@ namespace DALVILIO
 
         private void OnRestoreSuccess()
         {
-            if (NB_Singleton<IAPManager>.Instance.CheckOwnedProduct("com.examplestudio.game.dodgethelazers.noads"))
+            if (NB_Singleton<IAPManager>.Instance.CheckOwnedProduct(Constants.IAP_NOADS))
             {
                 mDataManager.playerGroup.removedAds = true;
                 Advertising.RemoveAds(false);

@@ -1,0 +1,23 @@
+// Stand-in for Unity's engine (UnityEngine.SceneManagement), written for this project to run the game on plain .NET. Not Unity's code.
+
+namespace UnityEngine.SceneManagement;
+
+public struct Scene
+{
+    readonly bool mValid;
+
+    internal Scene(bool pValid, string pName)
+    {
+        mValid = pValid;
+        name = pName;
+    }
+
+    public string name { get; }
+
+    public bool IsValid() => mValid;
+}
+
+public static class SceneManager
+{
+    public static AsyncOperation LoadSceneAsync(string pSceneName) => Engine.LoadSceneAsync(pSceneName);
+}
