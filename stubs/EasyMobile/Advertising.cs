@@ -23,7 +23,6 @@ namespace EasyMobile
 #pragma warning disable CS0067 // the stand-in rewarded ad is always watched to the end: never skipped
         public static event Action<RewardedAdNetwork, AdPlacement> RewardedAdSkipped;
 #pragma warning restore CS0067
-        public static event Action<InterstitialAdNetwork, AdPlacement> InterstitialAdCompleted;
         #endregion
 
         #region Banner
@@ -55,11 +54,6 @@ namespace EasyMobile
         {
             mAdRemoved = false;
         }
-
-        public static bool IsAdRemoved()
-        {
-            return mAdRemoved;
-        }
         #endregion
 
         #region Interstitial
@@ -71,16 +65,7 @@ namespace EasyMobile
 
         public static void ShowInterstitialAd()
         {
-            if (mAdRemoved)
-            {
-                Debug.Log("EasyMobile: interstitial ad skipped (ads removed)");
-                return;
-            }
             Debug.Log("EasyMobile: show interstitial ad " + InterstitialAdNetwork.IronSource);
-            if (InterstitialAdCompleted != null)
-            {
-                InterstitialAdCompleted(InterstitialAdNetwork.IronSource, AdPlacement.Default);
-            }
         }
         #endregion
 

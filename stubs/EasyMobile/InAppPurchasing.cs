@@ -16,10 +16,6 @@ namespace EasyMobile
         #region Init
         public static void Init()
         {
-            if (mInitialized)
-            {
-                return;
-            }
             mInitialized = true;
             Debug.Log("EasyMobile: runtime initialized (stand-in services)");
         }
@@ -78,7 +74,7 @@ namespace EasyMobile
 
         public static bool IsProductOwned(string pProductName)
         {
-            return pProductName != null && mOwned.Contains(pProductName);
+            return mOwned.Contains(pProductName);
         }
 
         // Only a test's own call makes a product owned (the store answers unpaid otherwise).
@@ -113,11 +109,6 @@ namespace EasyMobile
                 if (mLoaded == null)
                 {
                     mLoaded = Resources.Load<EM_Settings>("EM_Settings");
-                    if (mLoaded == null)
-                    {
-                        Debug.LogError("EasyMobile: Resources/EM_Settings not found");
-                        return null;
-                    }
                 }
                 return mLoaded.inAppPurchasing;
             }

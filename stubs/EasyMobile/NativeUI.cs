@@ -6,16 +6,6 @@ namespace EasyMobile
 {
     public class AlertPopup
     {
-        #region Fields
-        public readonly string title;
-        public readonly string message;
-        #endregion
-
-        internal AlertPopup(string pTitle, string pMessage)
-        {
-            title = pTitle;
-            message = pMessage;
-        }
     }
 
     public static class NativeUI
@@ -27,7 +17,7 @@ namespace EasyMobile
         #region Alert
         public static AlertPopup Alert(string pTitle, string pMessage)
         {
-            AlertPopup popup = new AlertPopup(pTitle, pMessage);
+            AlertPopup popup = new AlertPopup();
             mShowing = popup;
             Debug.Log("EasyMobile: alert \"" + pTitle + "\": " + pMessage);
             mShowing = null;

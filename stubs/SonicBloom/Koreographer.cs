@@ -65,10 +65,7 @@ namespace SonicBloom.Koreo
             mKoreo = pKoreo;
             mSource = pSource;
             mLast = pStartSampleTime;
-            if (mKoreo != null)
-            {
-                mKoreo.mLatestSampleTimeDelta = 0;
-            }
+            mKoreo.mLatestSampleTimeDelta = 0;
         }
         #endregion
 

@@ -7,21 +7,13 @@ namespace SonicBloom.Koreo.Players
     public class SimpleMusicPlayer : MonoBehaviour
     {
         #region Playback
-        public void LoadSong(Koreography pKoreo, int pStartSampleTime = 0, bool pAutoPlay = true)
+        public void LoadSong(Koreography pKoreo, int pStartSampleTime, bool pAutoPlay)
         {
             AudioSource source = GetComponent<AudioSource>();
             source.clip = pKoreo.SourceClip;
             source.timeSamples = pStartSampleTime;
 
-            Koreographer koreographer = Koreographer.Instance;
-            if (koreographer != null)
-            {
-                koreographer.LoadKoreography(pKoreo, source, pStartSampleTime);
-            }
-            else
-            {
-                Debug.LogWarning("SimpleMusicPlayer: no Koreographer in the scene; events of " + pKoreo.name + " are not sent.");
-            }
+            Koreographer.Instance.LoadKoreography(pKoreo, source, pStartSampleTime);
 
             if (pAutoPlay)
             {

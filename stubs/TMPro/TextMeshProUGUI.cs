@@ -19,7 +19,6 @@ namespace TMPro
 
         public float alpha
         {
-            get { return color.a; }
             set
             {
                 Color c = color;

@@ -24,11 +24,11 @@ public class AudioSource : Behaviour
     bool mPlaying;
 
     public AudioClip clip { get => mClip; set => mClip = value; }
-    public bool loop { get => mLoop; set => mLoop = value; }
+    public bool loop { set => mLoop = value; }
     public float volume { get => mVolume; set => mVolume = Mathf.Clamp01(value); }
     public bool mute { get => mMute; set => mMute = value; }
     public bool isPlaying => mPlaying;
-    public float time { get => (float)mTime; set => mTime = value; }
+    public float time => (float)mTime;
 
     public int timeSamples
     {
@@ -69,22 +69,16 @@ public class Sprite : Object { }
 
 public class Material : Object
 {
-    readonly Dictionary<string, Color> mColors = new Dictionary<string, Color>();
-
     public Material(string pName) => name = pName;
 
-    public void SetColor(string pName, Color pColor) => mColors[pName] = pColor;
-
-    public Color GetColor(string pName) => mColors.TryGetValue(pName, out Color c) ? c : Color.clear;
+    public void SetColor(string pName, Color pColor) { }
 }
 
 public class SpriteRenderer : Component
 {
     [SerializeField] Color mColor = Color.white;
-    [SerializeField] Sprite mSprite;
 
     public Color color { get => mColor; set => mColor = value; }
-    public Sprite sprite { get => mSprite; set => mSprite = value; }
 }
 
 public class CanvasGroup : Component
@@ -100,15 +94,13 @@ public class Camera : Behaviour
 {
     [SerializeField] float mOrthographicSize = 5f;
 
-    public float orthographicSize { get => mOrthographicSize; set => mOrthographicSize = value; }
-
     public Ray ScreenPointToRay(Vector3 pScreenPos)
     {
         Vector3 pos = transform.position;
         float w = Screen.width, h = Screen.height;
         float x = pos.x + (pScreenPos.x / w * 2f - 1f) * mOrthographicSize * w / h;
         float y = pos.y + (pScreenPos.y / h * 2f - 1f) * mOrthographicSize;
-        return new Ray(new Vector3(x, y, pos.z), transform.rotation * Vector3.forward);
+        return new Ray(new Vector3(x, y, pos.z));
     }
 }
 
@@ -116,7 +108,7 @@ public class Grid : Component
 {
     [SerializeField] Vector3 mCellSize = new Vector3(1f, 1f, 0f);
 
-    public Vector3 cellSize { get => mCellSize; set => mCellSize = value; }
+    public Vector3 cellSize => mCellSize;
 }
 #endregion
 

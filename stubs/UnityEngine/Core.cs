@@ -48,8 +48,6 @@ public enum RuntimePlatform
 public enum LogType
 {
     Error,
-    Assert,
-    Warning,
     Log,
     Exception
 }
@@ -58,7 +56,7 @@ public delegate void LogCallback(string condition, string stackTrace, LogType ty
 
 public static class Application
 {
-    public static int targetFrameRate { get; set; } = -1;
+    public static int targetFrameRate { set { } }
     public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
     public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dalvilio");
     public static event LogCallback logMessageReceived;
@@ -95,8 +93,6 @@ public static class Debug
 
     public static void Log(object pMessage) => Write(pMessage == null ? "Null" : pMessage.ToString(), "", LogType.Log);
 
-    public static void LogWarning(object pMessage) => Write(pMessage == null ? "Null" : pMessage.ToString(), "", LogType.Warning);
-
     public static void LogError(object pMessage) => Write(pMessage == null ? "Null" : pMessage.ToString(), "", LogType.Error);
 
     public static void LogException(Exception pException) => Write(pException.GetType().Name + ": " + pException.Message, pException.StackTrace ?? "", LogType.Exception);
@@ -131,7 +127,7 @@ public static class Screen
 
 public static class Gizmos
 {
-    public static Color color { get; set; }
+    public static Color color { set { } }
 
     public static void DrawLine(Vector3 pFrom, Vector3 pTo) { }
 
@@ -144,7 +140,6 @@ public static class Gizmos
 #region Input
 public enum KeyCode
 {
-    None = 0,
     Escape = 27
 }
 

@@ -14,12 +14,11 @@ public static class Engine
     static readonly Dictionary<string, Action> sScenes = new Dictionary<string, Action>();
     static readonly Dictionary<Type, Dictionary<string, MethodInfo>> sMethods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
     static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
-    static readonly List<KeyValuePair<Object, double>> sPendingDestroys = new List<KeyValuePair<Object, double>>();
+    static readonly List<Object> sPendingDestroys = new List<Object>();
     static int sSuspend;
     static string sPendingScene;
     static AsyncOperation sPendingOperation;
     internal static int sFrame;
-    internal static string sSceneName;
     #endregion
 
     #region Host API
@@ -44,7 +43,6 @@ public static class Engine
     public static void LoadScene(string pName)
     {
         Teardown();
-        sSceneName = pName;
         sSuspend++;
         try
         {
@@ -256,18 +254,12 @@ public static class Engine
     #endregion
 
     #region Destroy and scenes
-    internal static void QueueDestroy(Object pObj, float pDelay) => sPendingDestroys.Add(new KeyValuePair<Object, double>(pObj, Time.sTime + pDelay));
+    internal static void QueueDestroy(Object pObj) => sPendingDestroys.Add(pObj);
 
     static void ProcessDestroys()
     {
-        List<Object> due = new List<Object>();
-        sPendingDestroys.RemoveAll(delegate (KeyValuePair<Object, double> p)
-        {
-            if (p.Value > Time.sTime + 1e-6)
-                return false;
-            due.Add(p.Key);
-            return true;
-        });
+        List<Object> due = new List<Object>(sPendingDestroys);
+        sPendingDestroys.Clear();
         foreach (Object obj in due)
         {
             if (obj.mDestroyed)

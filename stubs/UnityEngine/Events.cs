@@ -13,8 +13,6 @@ public class UnityEvent
 
     public void AddListener(UnityAction pCall) => mListeners.Add(pCall);
 
-    public void RemoveListener(UnityAction pCall) => mListeners.Remove(pCall);
-
     public void Invoke()
     {
         foreach (UnityAction call in mListeners.ToArray())

@@ -23,7 +23,6 @@ public struct Vector2
     public static Vector2 operator +(Vector2 pA, Vector2 pB) => new Vector2(pA.x + pB.x, pA.y + pB.y);
     public static Vector2 operator -(Vector2 pA, Vector2 pB) => new Vector2(pA.x - pB.x, pA.y - pB.y);
     public static Vector2 operator *(Vector2 pA, float pD) => new Vector2(pA.x * pD, pA.y * pD);
-    public static Vector2 operator *(float pD, Vector2 pA) => new Vector2(pA.x * pD, pA.y * pD);
     public static Vector2 operator /(Vector2 pA, float pD) => new Vector2(pA.x / pD, pA.y / pD);
     public static implicit operator Vector3(Vector2 pV) => new Vector3(pV.x, pV.y, 0f);
     public static implicit operator Vector2(Vector3 pV) => new Vector2(pV.x, pV.y);
@@ -71,10 +70,7 @@ public struct Vector3
 
     public static Vector3 operator +(Vector3 pA, Vector3 pB) => new Vector3(pA.x + pB.x, pA.y + pB.y, pA.z + pB.z);
     public static Vector3 operator -(Vector3 pA, Vector3 pB) => new Vector3(pA.x - pB.x, pA.y - pB.y, pA.z - pB.z);
-    public static Vector3 operator -(Vector3 pA) => new Vector3(-pA.x, -pA.y, -pA.z);
     public static Vector3 operator *(Vector3 pA, float pD) => new Vector3(pA.x * pD, pA.y * pD, pA.z * pD);
-    public static Vector3 operator *(float pD, Vector3 pA) => new Vector3(pA.x * pD, pA.y * pD, pA.z * pD);
-    public static Vector3 operator /(Vector3 pA, float pD) => new Vector3(pA.x / pD, pA.y / pD, pA.z / pD);
     public static bool operator ==(Vector3 pA, Vector3 pB) { Vector3 d = pA - pB; return Dot(d, d) < 9.99999944E-11f; }
     public static bool operator !=(Vector3 pA, Vector3 pB) => !(pA == pB);
     public override bool Equals(object pOther) => pOther is Vector3 v && x == v.x && y == v.y && z == v.z;
@@ -167,21 +163,17 @@ public static class Mathf
     public const float Rad2Deg = 180f / PI;
 
     public static float Abs(float pV) => Math.Abs(pV);
-    public static int Abs(int pV) => Math.Abs(pV);
     public static float Sqrt(float pV) => (float)Math.Sqrt(pV);
     public static float Pow(float pV, float pP) => (float)Math.Pow(pV, pP);
     public static int RoundToInt(float pV) => (int)Math.Round(pV);
     public static float Clamp01(float pV) => pV < 0f ? 0f : pV > 1f ? 1f : pV;
     public static float Clamp(float pV, float pMin, float pMax) => pV < pMin ? pMin : pV > pMax ? pMax : pV;
     public static int Clamp(int pV, int pMin, int pMax) => pV < pMin ? pMin : pV > pMax ? pMax : pV;
-    public static float Lerp(float pA, float pB, float pT) => pA + (pB - pA) * Clamp01(pT);
 }
 
 public static class Random
 {
     static System.Random sRandom = new System.Random(12345);
-
-    public static void InitState(int pSeed) => sRandom = new System.Random(pSeed);
 
     public static int Range(int pMin, int pMaxExclusive) => pMaxExclusive <= pMin ? pMin : sRandom.Next(pMin, pMaxExclusive);
 
@@ -210,7 +202,6 @@ public struct Color
     public static Color green => new Color(0f, 1f, 0f);
     public static Color blue => new Color(0f, 0f, 1f);
     public static Color white => new Color(1f, 1f, 1f);
-    public static Color black => new Color(0f, 0f, 0f);
     public static Color clear => new Color(0f, 0f, 0f, 0f);
 
     public static Color Lerp(Color pA, Color pB, float pT)
@@ -262,12 +253,11 @@ public struct BoundsInt
 
 public struct Ray
 {
-    public Vector3 origin, direction;
+    public Vector3 origin;
 
-    public Ray(Vector3 pOrigin, Vector3 pDirection)
+    public Ray(Vector3 pOrigin)
     {
         origin = pOrigin;
-        direction = pDirection;
     }
 }
 

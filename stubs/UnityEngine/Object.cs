@@ -24,7 +24,7 @@ public class Object
 
     public override int GetHashCode() => mInstanceId;
 
-    public static void Destroy(Object pObj, float pDelay = 0f) => Engine.QueueDestroy(pObj, pDelay);
+    public static void Destroy(Object pObj) => Engine.QueueDestroy(pObj);
 
     public static T Instantiate<T>(T pOriginal) where T : Object => Engine.Instantiate(pOriginal, null);
 
@@ -60,8 +60,6 @@ public class Object
     }
 
     public static bool operator !=(Object pA, Object pB) => !(pA == pB);
-
-    public static implicit operator bool(Object pObj) => !IsNull(pObj);
     #endregion
 }
 
@@ -107,7 +105,7 @@ public sealed class GameObject : Object
     {
         get { return mActiveSelf && !mDestroyed && (mTransform.mParent == null || mTransform.mParent.mGameObject.activeInHierarchy); }
     }
-    public SceneManagement.Scene scene => new SceneManagement.Scene(!isAsset, Engine.sSceneName);
+    public SceneManagement.Scene scene => new SceneManagement.Scene(!isAsset);
     internal bool isAsset => mAssetRoot || (mTransform.mParent != null && mTransform.mParent.mGameObject.isAsset);
     #endregion
 
@@ -171,7 +169,7 @@ public sealed class GameObject : Object
         return list.ToArray();
     }
 
-    public T[] GetComponentsInChildren<T>(bool pIncludeInactive = false)
+    public T[] GetComponentsInChildren<T>(bool pIncludeInactive)
     {
         List<T> list = new List<T>();
         CollectInChildren(list, pIncludeInactive);
@@ -191,12 +189,12 @@ public sealed class GameObject : Object
             child.mGameObject.CollectInChildren(pList, pIncludeInactive);
     }
 
-    public void SendMessage(string pMethodName, object pValue = null)
+    public void SendMessage(string pMethodName)
     {
         foreach (Component c in mComponents.ToArray())
         {
             if (c is MonoBehaviour mb && !mb.mDestroyed)
-                Engine.Send(mb, pMethodName, pValue);
+                Engine.Send(mb, pMethodName);
         }
     }
     #endregion
@@ -212,9 +210,6 @@ public class Component : Object
     public GameObject gameObject => mGameObject;
     public Transform transform => mGameObject.mTransform;
     public override string name { get => mGameObject.name; set => mGameObject.name = value; }
-    public string tag { get => mGameObject.tag; set => mGameObject.tag = value; }
-
-    public bool CompareTag(string pTag) => mGameObject.CompareTag(pTag);
 
     public T GetComponent<T>() => mGameObject.GetComponent<T>();
 

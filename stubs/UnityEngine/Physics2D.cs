@@ -7,23 +7,14 @@ namespace UnityEngine;
 #region Colliders
 public class Collider2D : Behaviour
 {
-    [SerializeField] Vector2 mOffset;
-    [SerializeField] bool mIsTrigger;
-
-    public Vector2 offset { get => mOffset; set => mOffset = value; }
-    public bool isTrigger { get => mIsTrigger; set => mIsTrigger = value; }
-
-    internal Vector2 worldCenter
-    {
-        get { return transform.position + transform.rotation * Vector3.Scale(transform.lossyScale, mOffset); }
-    }
+    internal Vector2 worldCenter => transform.position;
 }
 
 public class CircleCollider2D : Collider2D
 {
     [SerializeField] float mRadius = 0.5f;
 
-    public float radius { get => mRadius; set => mRadius = value; }
+    public float radius { set => mRadius = value; }
 
     internal float worldRadius
     {
@@ -39,7 +30,7 @@ public class BoxCollider2D : Collider2D
 {
     [SerializeField] Vector2 mSize = Vector2.one;
 
-    public Vector2 size { get => mSize; set => mSize = value; }
+    public Vector2 size { set => mSize = value; }
 
     internal Vector2 halfExtents
     {

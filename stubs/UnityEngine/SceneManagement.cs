@@ -6,13 +6,10 @@ public struct Scene
 {
     readonly bool mValid;
 
-    internal Scene(bool pValid, string pName)
+    internal Scene(bool pValid)
     {
         mValid = pValid;
-        name = pName;
     }
-
-    public string name { get; }
 
     public bool IsValid() => mValid;
 }

@@ -14,8 +14,8 @@ public class Transform : Component
     #endregion
 
     #region Local and world values
-    public Vector3 localPosition { get => mLocalPosition; set => mLocalPosition = value; }
-    public Quaternion localRotation { get => mLocalRotation; set => mLocalRotation = value; }
+    public Vector3 localPosition { set => mLocalPosition = value; }
+    public Quaternion localRotation { set => mLocalRotation = value; }
     public Vector3 localScale { get => mLocalScale; set => mLocalScale = value; }
 
     public Vector3 position
@@ -50,11 +50,10 @@ public class Transform : Component
 
     #region Hierarchy
     public Transform parent => mParent;
-    public int childCount => mChildren.Count;
 
     public Transform GetChild(int pIndex) => mChildren[pIndex];
 
-    public void SetParent(Transform pParent, bool pWorldPositionStays = true)
+    public void SetParent(Transform pParent, bool pWorldPositionStays)
     {
         Vector3 pos = position, scale = lossyScale;
         Quaternion rot = rotation;

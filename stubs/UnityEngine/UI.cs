@@ -29,14 +29,8 @@ public class Text : Graphic
 
 public class Selectable : Behaviour
 {
-    [SerializeField] bool mInteractable = true;
-
-    public bool interactable { get => mInteractable; set => mInteractable = value; }
-
     public bool IsInteractable()
     {
-        if (!mInteractable)
-            return false;
         for (Transform t = transform; t != null; t = t.parent)
         {
             foreach (CanvasGroup g in t.gameObject.GetComponents<CanvasGroup>())
@@ -56,7 +50,7 @@ public class Button : Selectable
 
     [SerializeField] ButtonClickedEvent mOnClick = new ButtonClickedEvent();
 
-    public ButtonClickedEvent onClick { get => mOnClick; set => mOnClick = value; }
+    public ButtonClickedEvent onClick => mOnClick;
 
     public void OnPointerClick()
     {
