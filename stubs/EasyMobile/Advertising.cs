@@ -1,5 +1,5 @@
-// Stand-in for Easy Mobile's advertising: no ad is shown; each is logged, and the completion events are raised
-// as if the ad ran to the end. After RemoveAds, banners and interstitials are skipped; rewarded ads still run.
+// Stand-in for Easy Mobile's advertising: no ad is shown; each is logged. A rewarded ad counts as watched to the
+// end (RewardedAdCompleted is raised). After RemoveAds, banners and interstitials are skipped; rewarded ads still run.
 using System;
 using UnityEngine;
 
