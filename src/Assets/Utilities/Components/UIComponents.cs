@@ -24,11 +24,9 @@ namespace Utilities.Components
 
     public class OptimizedScrollItem : MonoBehaviour
     {
-        public int index { get; private set; }
-
+        // Fills the item with the content at pIndex; each kind of item says what that is.
         public virtual void UpdateContent(int pIndex)
         {
-            index = pIndex;
         }
     }
 

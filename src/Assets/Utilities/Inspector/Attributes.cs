@@ -6,11 +6,9 @@ namespace Utilities.Inspector
     [AttributeUsage(AttributeTargets.Field)]
     public class SeparatorAttribute : Attribute
     {
-        public string title;
-
+        // The title is for the inspector, which this project doesn't have.
         public SeparatorAttribute(string pTitle)
         {
-            title = pTitle;
         }
     }
 
