@@ -43,25 +43,26 @@ namespace Example
         {
             switch (pWords.Length > 0 ? pWords[0] : "")
             {
-                case "wait":
-                    Wait(float.Parse(pWords[1], CultureInfo.InvariantCulture));
+                case "wait" when pWords.Length > 1 && Number(pWords[1], out float seconds):
+                    Wait(seconds);
                     return "";
-                case "click":
-                    return Click(pWords[1], pWords.Length > 2 ? int.Parse(pWords[2]) : 1);
-                case "press":
-                case "drag":
-                    mPointer = new Vector2(float.Parse(pWords[1], CultureInfo.InvariantCulture), float.Parse(pWords[2], CultureInfo.InvariantCulture));
+                case "click" when pWords.Length == 2:
+                    return Click(pWords[1], 1);
+                case "click" when pWords.Length > 2 && int.TryParse(pWords[2], out int number) && number > 0:
+                    return Click(pWords[1], number);
+                case "press" or "drag" when pWords.Length > 2 && Number(pWords[1], out float x) && Number(pWords[2], out float y):
+                    mPointer = new Vector2(x, y);
                     Pointer(true);
                     return "";
                 case "release":
                     Pointer(false);
                     return "";
-                case "focus":
+                case "focus" when pWords.Length > 1 && pWords[1] is "on" or "off":
                     Engine.Focus(pWords[1] == "on");
                     Engine.Step();
                     return "";
-                case "key":
-                    Input.PressKey(Enum.Parse<KeyCode>(pWords[1]));
+                case "key" when pWords.Length > 1 && Enum.TryParse(pWords[1], out KeyCode key) && Enum.IsDefined(key):
+                    Input.PressKey(key);
                     Engine.Step();
                     return "";
                 case "screen":
@@ -72,6 +73,11 @@ namespace Example
                 default:
                     return "commands: wait SECONDS | click NAME [N] | press X Y | drag X Y | release | focus on|off | key NAME | screen | quit\n";
             }
+        }
+
+        static bool Number(string pWord, out float pValue)
+        {
+            return float.TryParse(pWord, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pValue);
         }
 
         static void Wait(float pSeconds)
@@ -118,7 +124,10 @@ namespace Example
         static string Screen()
         {
             var text = new StringBuilder();
-            text.AppendLine("state: " + typeof(GameState).GetFields().First(f => (int)f.GetValue(null) == GameManager.Instance.state).Name);
+            if (GameManager.Instance != null)
+            {
+                text.AppendLine("state: " + typeof(GameState).GetFields().First(f => (int)f.GetValue(null) == GameManager.Instance.state).Name);
+            }
             var shown = Engine.sceneObjects.Where(go => go.activeInHierarchy).ToList();
             text.AppendLine("panels: " + string.Join(", ", shown.Select(go => go.GetComponent<PanelController>()).Where(p => p != null && !(p is MainPanel)).Select(p => p.name)));
             foreach (var go in shown)
