@@ -268,7 +268,7 @@ namespace Tests
         {
             Play();
             WaitUntil(() => Lasers.Any());
-            var laser = Lasers.First().transform.GetChild(0);
+            var laser = Get<Transform>(Lasers.First(), "mLaser");
             Type("focus off");
             Wait(0.3f);
 

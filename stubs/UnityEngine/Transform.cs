@@ -51,8 +51,6 @@ public class Transform : Component
     #region Hierarchy
     public Transform parent => mParent;
 
-    public Transform GetChild(int pIndex) => mChildren[pIndex];
-
     public void SetParent(Transform pParent, bool pWorldPositionStays)
     {
         Vector3 pos = position, scale = lossyScale;
