@@ -80,7 +80,7 @@ namespace DALVILIO
         IEnumerator IEFade(float pFrom, float pTo)
         {
             bool wait = true;
-            LeanTween.cancel(gameObject);
+            LeanTween.cancel(gameObject, true);
             LeanTween.value(gameObject, pFrom, pTo, 0.2f).
                     setOnUpdate((float val) =>
                     {

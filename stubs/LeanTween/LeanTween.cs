@@ -27,11 +27,17 @@ public static class LeanTween
         return Add(new LTDescr(++mLastId, pTarget, 0f, 1f, pTime, pTo));
     }
 
-    public static void cancel(GameObject pTarget)
+    // pCallOnComplete: the cancelled tweens' completion callbacks run, as if they had ended.
+    public static void cancel(GameObject pTarget, bool pCallOnComplete = false)
     {
         if (mRunner != null)
         {
-            mRunner.tweens.RemoveAll(pTween => pTween.mHasTarget && ReferenceEquals(pTween.mTarget, pTarget));
+            List<LTDescr> cancelled = mRunner.tweens.FindAll(pTween => pTween.mHasTarget && ReferenceEquals(pTween.mTarget, pTarget));
+            mRunner.tweens.RemoveAll(cancelled.Contains);
+            if (pCallOnComplete)
+            {
+                cancelled.ForEach(pTween => pTween.Complete());
+            }
         }
     }
 

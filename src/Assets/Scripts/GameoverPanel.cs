@@ -242,7 +242,7 @@ namespace DALVILIO
         IEnumerator IEFade(float pFrom, float pTo)
         {
             bool wait = true;
-            LeanTween.cancel(this.gameObject);
+            LeanTween.cancel(this.gameObject, true);
 
             LeanTween.value(this.gameObject, pFrom, pTo, 0.2f)
                      .setOnUpdate((float val) => this.canvasGroup.alpha = val)

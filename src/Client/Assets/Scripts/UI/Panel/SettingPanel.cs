@@ -180,7 +180,7 @@ namespace DALVILIO
         {
             var wait = true;
 
-            LeanTween.cancel(gameObject);
+            LeanTween.cancel(gameObject, true);
             LeanTween.value(gameObject, pFrom, pTo, .2f)
                      .setOnUpdate(val => canvasGroup.alpha = val)
                      .setOnComplete(() =>
