@@ -108,13 +108,10 @@ namespace DALVILIO
                     {
                         mGroupContinueButton.interactable = false;
                         LeanTween.value(mImgContinueCountdown.gameObject, 1, 0.6f, 0.3f)
-                                 .setOnUpdate((float val) =>
-                                 {
-                                     mGroupContinueButton.alpha = val;
-                                     mBtnRestart.gameObject.SetActive(true);
-                                     mBtnBackHome.gameObject.SetActive(true);
-                                     AdManager.Instance.ShowInter();
-                                 });
+                                 .setOnUpdate((float val) => mGroupContinueButton.alpha = val);
+                        mBtnRestart.gameObject.SetActive(true);
+                        mBtnBackHome.gameObject.SetActive(true);
+                        AdManager.Instance.ShowInter();
                     }
                     );
 
