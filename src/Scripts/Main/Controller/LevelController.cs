@@ -101,7 +101,7 @@ namespace DALVILIO
         {
             if (NB_Singleton<GameManager>.Instance.state != GameState.PAUSE && mRun)
             {
-                mElapsedTime += Time.deltaTime + 0.007f;
+                mElapsedTime += Time.deltaTime;
 
 
                 if (mSpawnTriggerIndex < mTriggersTime.Count && mElapsedTime >= mTriggersTime[mSpawnTriggerIndex])
