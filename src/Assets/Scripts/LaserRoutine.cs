@@ -191,14 +191,14 @@ namespace DALVILIO
         public void RotateFollowPath()
         {
             var slope = mEndPoint.position - mStartPoint.position;
-            var angles = Vector3.Angle(slope, transform.right);
+            var angles = Vector3.SignedAngle(transform.right, slope, Vector3.forward);
             mLaser.rotation = Quaternion.AngleAxis(angles, Vector3.forward);
         }
 
         public void Rotate90Path()
         {
             var slope = mEndPoint.position - mStartPoint.position;
-            var angles = Vector3.Angle(slope, transform.right);
+            var angles = Vector3.SignedAngle(transform.right, slope, Vector3.forward);
             mLaser.rotation = Quaternion.AngleAxis(angles + 90f, Vector3.forward);
         }
 
@@ -206,7 +206,7 @@ namespace DALVILIO
         {
             var r = 12f;
             var preCalPos = mStartPoint.position;
-            preCalPos.y = Mathf.Sqrt(Mathf.Pow(r, 2f) - Mathf.Pow(preCalPos.x, 2f));
+            preCalPos.y = Mathf.Sqrt(Mathf.Max(0f, Mathf.Pow(r, 2f) - Mathf.Pow(preCalPos.x, 2f)));
 
             if (mStartPoint.position.y < 0)
                 preCalPos.y = -System.Math.Abs(preCalPos.y);
@@ -221,7 +221,7 @@ namespace DALVILIO
         {
             var r = 12f;
             var preCalPos = mStartPoint.position;
-            preCalPos.x = Mathf.Sqrt(Mathf.Pow(r, 2f) - Mathf.Pow(preCalPos.y, 2f));
+            preCalPos.x = Mathf.Sqrt(Mathf.Max(0f, Mathf.Pow(r, 2f) - Mathf.Pow(preCalPos.y, 2f)));
 
             if (mStartPoint.position.x < 0)
                 preCalPos.x = -System.Math.Abs(preCalPos.x);
