@@ -51,11 +51,13 @@ namespace Tests
 
             Assert.Equal(GameState.PLAY, State);
             Assert.NotNull(Find("mGamePlayPanel(Clone)"));
-            Assert.Equal("DigitalEspionage", AudioController.instance.GetComponent<AudioSource>().clip.name);
+            var music = AudioController.instance.GetComponent<AudioSource>();
+            Assert.Equal("DigitalEspionage", music.clip.name);
             var triggers = Get<List<float>>(Level, "mTriggersTime");
             Assert.Equal(2f, triggers[0]);
             Assert.Empty(Lasers);
             WaitUntil(() => Get<float>(Level, "mElapsedTime") >= triggers[2], 5);
+            Assert.InRange(Get<float>(Level, "mElapsedTime") - music.time, -0.05f, 0.05f);
             Assert.NotEmpty(Lasers);
             Assert.All(Lasers, l => Assert.Equal(IDs.LASER_TINY, l.laserType));
             Assert.Contains("关卡 1", Text("mTxtLevel"));
@@ -221,7 +223,7 @@ namespace Tests
             Wait(8.2f);
             Assert.False(Clickable("mBtnContinue"));
             Assert.True(Clickable("mBtnRestart"));
-            Assert.True(Logged("show interstitial"));
+            Assert.Single(mLogs, l => l.Contains("show interstitial"));
         }
 
         [Fact]
@@ -476,6 +478,12 @@ namespace Tests
             Assert.True(beam.right == Vector3.right);
             laser.Rotate90Path();
             Assert.True(beam.right == Vector3.up);
+            start.position = new Vector3(-3, 3);
+            end.position = new Vector3(3, -3);
+            laser.RotateFollowPath();
+            Assert.True(beam.right == new Vector3(1, -1) * Mathf.Sqrt(0.5f));
+            laser.Rotate90Path();
+            Assert.True(beam.right == new Vector3(1, 1) * Mathf.Sqrt(0.5f));
 
             start.position = new Vector3(3, 1);
             laser.CorrectLengthFollowX();
