@@ -40,7 +40,7 @@ namespace DALVILIO
 
         public void ActiveAnim(bool pValue)
         {
-            this.mAnimator.enabled = false;
+            this.mAnimator.enabled = pValue;
         }
 
         internal void Rebind()

@@ -54,7 +54,7 @@ namespace DALVILIO
             this.mLevels = new List<LevelData>();
 
             var definitions = JsonHelper.GetJsonList<LevelDefinition>(DataParse.ParseData("Levels"));
-            definitions.Sort(); //<-- sort ascending levels
+            definitions?.Sort(); //<-- sort ascending levels
 
             if (definitions != null)
                 foreach (var def in definitions)

@@ -22,7 +22,11 @@ namespace Utilities.Pattern.UI
             {
                 if (mCanvasGroup == null)
                 {
-                    mCanvasGroup = GetComponent<CanvasGroup>() ?? gameObject.AddComponent<CanvasGroup>();
+                    mCanvasGroup = GetComponent<CanvasGroup>();
+                    if (mCanvasGroup == null)
+                    {
+                        mCanvasGroup = gameObject.AddComponent<CanvasGroup>();
+                    }
                 }
                 return mCanvasGroup;
             }
