@@ -71,7 +71,7 @@ public struct Vector3
     // The angle from pFrom to pTo, negative when the turn is clockwise seen along pAxis.
     public static float SignedAngle(Vector3 pFrom, Vector3 pTo, Vector3 pAxis)
     {
-        var cross = new Vector3(pFrom.y * pTo.z - pFrom.z * pTo.y, pFrom.z * pTo.x - pFrom.x * pTo.z, pFrom.x * pTo.y - pFrom.y * pTo.x);
+        Vector3 cross = new Vector3(pFrom.y * pTo.z - pFrom.z * pTo.y, pFrom.z * pTo.x - pFrom.x * pTo.z, pFrom.x * pTo.y - pFrom.y * pTo.x);
         return Dot(pAxis, cross) < 0f ? -Angle(pFrom, pTo) : Angle(pFrom, pTo);
     }
 
@@ -176,7 +176,7 @@ public static class Mathf
     public static float Clamp01(float pV) => pV < 0f ? 0f : pV > 1f ? 1f : pV;
     public static float Clamp(float pV, float pMin, float pMax) => pV < pMin ? pMin : pV > pMax ? pMax : pV;
     public static int Clamp(int pV, int pMin, int pMax) => pV < pMin ? pMin : pV > pMax ? pMax : pV;
-    public static float Max(float pA, float pB) => pA > pB ? pA : pB;
+    public static float Max(float pA, float pB) => Math.Max(pA, pB);
 }
 
 public static class Random
