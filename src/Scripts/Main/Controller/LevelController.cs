@@ -360,20 +360,20 @@ namespace DALVILIO
                 float sAngle = 0;
                 switch (pRayType)
                 {
-                    case 2:
+                    case IDs.LASER_HOLE:
                         sAngle = UnityEngine.Random.Range(LASER_HOLE_ANGLE_RANGE[0], LASER_HOLE_ANGLE_RANGE[1]) * Mathf.Pow(-1, UnityEngine.Random.Range(0, 2));
                         break;
-                    case 1:
+                    case IDs.LASER_TINY:
                         sAngle = UnityEngine.Random.Range(LASER_TINY_ANGLE_RANGE[0], LASER_TINY_ANGLE_RANGE[1]) * Mathf.Pow(-1, UnityEngine.Random.Range(0, 2));
                         break;
-                    case 0:
+                    case IDs.LASER_WALL:
                         sAngle = UnityEngine.Random.Range(LASER_WALL_ANGLE_RANGE[0], LASER_WALL_ANGLE_RANGE[1]) * Mathf.Pow(-1, UnityEngine.Random.Range(0, 2));
                         break;
                 }
                 int spawnType = UnityEngine.Random.Range(0, 3);
 
                 Color color = UnityEngine.Random.Range(0f, 1f) > 0.5f ? mColorBall1 : mColorBall2;
-                if (mDefinition.deadRayChance > 0 && pRayType != 0)
+                if (mDefinition.deadRayChance > 0 && pRayType != IDs.LASER_WALL)
                 {
                     if (!mJustSpawnedDeadRay)
                     {
@@ -466,10 +466,10 @@ namespace DALVILIO
 
             switch (pLaserType)
             {
-                case 0:
+                case IDs.LASER_WALL:
                     laser = mWallLasersPool.Spawn();
                     break;
-                case 1:
+                case IDs.LASER_TINY:
                     laser = mTinyLasersPool.Spawn();
                     break;
                 default:
@@ -481,13 +481,13 @@ namespace DALVILIO
             float startAngle = pStartAngle;
             switch (pSpawnType)
             {
-                case 0:
+                case IDs.SPAWN_OPPOSITE:
                     startAngle = pStartAngle + (180 * pCoeff);
                     break;
-                case 1:
+                case IDs.SPAWN_RIGHT_ANGLE:
                     startAngle = pStartAngle + (90 * pCoeff);
                     break;
-                case 2:
+                case IDs.SPAWN_FAN:
                     if (mTotalRayOfWave == 1)
                     {
                         startAngle = pStartAngle;
