@@ -73,7 +73,7 @@ namespace DALVILIO
         {
             mBtnSettingPanel.onClick.AddListener(OnBtnSettingPanel_Pressed);
             mBtnNoAds.onClick.AddListener(OnBtnNoAds_Pressed);
-            mBtnAllLevels.onClick.AddListener(this.OnBtnSkinPanel_Pressed);
+            mBtnAllLevels.onClick.AddListener(this.OnBtnAllLevels_Pressed);
             mBtnPlay.onClick.AddListener(this.OnBtnPlay_Pressed);
             mBtnRateUs.onClick.AddListener(this.OnBtnRate_Pressed);
             IAPManager.Instance.onPurchaseSuccess += OnIAPPurchaseSuccess;
@@ -139,12 +139,12 @@ namespace DALVILIO
         }
 
 
-        public static void FadeIn(CanvasGroup pImage, float pTime, System.Action pOnFinished = null)
+        public static void FadeIn(CanvasGroup pCanvasGroup, float pTime, System.Action pOnFinished = null)
         {
-            LeanTween.value(pImage.gameObject, 0, 1, pTime)
+            LeanTween.value(pCanvasGroup.gameObject, 0, 1, pTime)
                      .setOnUpdate((float val) =>
                      {
-                         pImage.alpha = val;
+                         pCanvasGroup.alpha = val;
                      })
                      .setOnComplete(() =>
                      {
@@ -155,12 +155,12 @@ namespace DALVILIO
                      });
         }
 
-        public static void FadeOut(CanvasGroup pImage, float pTime, System.Action pOnFinished = null)
+        public static void FadeOut(CanvasGroup pCanvasGroup, float pTime, System.Action pOnFinished = null)
         {
-            LeanTween.value(pImage.gameObject, 1, 0, pTime)
+            LeanTween.value(pCanvasGroup.gameObject, 1, 0, pTime)
                      .setOnUpdate((float val) =>
                      {
-                         pImage.alpha = val;
+                         pCanvasGroup.alpha = val;
                      })
                      .setOnComplete(() =>
                      {
@@ -248,7 +248,7 @@ namespace DALVILIO
             mImgCurrentProgress.fillAmount = level.progress.Value;
         }
 
-        private void OnBtnSkinPanel_Pressed()
+        private void OnBtnAllLevels_Pressed()
         {
             MainPanel.instance.ShowLevelsPanel();
         }
